@@ -33,7 +33,6 @@ public class Axon : MonoBehaviour {
 		m_state = AxonState.SPREAD;
 		m_spreadStartTime = Time.time;
 		m_line.SetVertexCount(2);
-		UpdateFX();
 	}
 
 	void Update() {
