@@ -12,7 +12,7 @@ namespace UnityEngine
 		internal static List<Object> s_destroys = new List<Object>();
 		static SphereCollider s_pressed;
 		static SphereCollider s_hover;
-		static Dictionary<string, MethodInfo> s_messages = new Dictionary<string, MethodInfo>();
+		static Dictionary<(Type, string), MethodInfo> s_messages = new Dictionary<(Type, string), MethodInfo>();
 
 		public static List<GuiControl> Controls = new List<GuiControl>();
 		public static bool QuitRequested { get; internal set; }
@@ -183,7 +183,7 @@ namespace UnityEngine
 		// logged and the frame goes on, as in Unity
 		static void Send(MonoBehaviour behaviour, string message)
 		{
-			string key = behaviour.GetType().FullName + "." + message;
+			(Type, string) key = (behaviour.GetType(), message);
 			MethodInfo method;
 			if (!s_messages.TryGetValue(key, out method))
 			{

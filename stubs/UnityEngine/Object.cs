@@ -70,11 +70,20 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type)
 		{
-			Object[] found = FindObjectsOfType(type);
-			return found.Length > 0 ? found[0] : null;
+			List<Object> found = Find(type, true);
+			return found.Count > 0 ? found[0] : null;
 		}
 
 		public static Object[] FindObjectsOfType(Type type)
+		{
+			List<Object> found = Find(type, false);
+			Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(result);
+			return result;
+		}
+
+		// the live scene objects of that type or a subtype, or only the first of them
+		static List<Object> Find(Type type, bool firstOnly)
 		{
 			List<Object> found = new List<Object>();
 			foreach (GameObject gameObject in Engine.s_scene)
@@ -84,12 +93,14 @@ namespace UnityEngine
 					if (type.IsInstanceOfType(component) && component)
 					{
 						found.Add(component);
+						if (firstOnly)
+						{
+							return found;
+						}
 					}
 				}
 			}
-			Object[] result = (Object[])Array.CreateInstance(type, found.Count);
-			found.CopyTo(result);
-			return result;
+			return found;
 		}
 	}
 
