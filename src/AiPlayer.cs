@@ -207,7 +207,7 @@ public class AiPlayer : Player
 				}
 				
 				// Did we not find a target??
-				if (totalSearches >= maxAllowedSearches)
+				if (targetIndex < 0)
 				{
 					Debug.Log(name + " couldn't find a reachable target for goal " + ((TargetScore)m_goalSet[goalIndex]).target.name);
 				}

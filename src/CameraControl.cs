@@ -36,8 +36,8 @@ public class CameraControl : MonoBehaviour
 		if(m_isBlending)
 		{
 			// Progress from 0 to 1 over the blend window, capped at 1 so an overdue frame lands
-			// exactly on target. A blendTime of zero divides by zero here.
-			float blendLerp = Mathf.Min(1.0f, (Time.time - m_blendStartTime) / (m_blendEndTime - m_blendStartTime));
+			// exactly on target. A blendTime of zero lands on target at once.
+			float blendLerp = (m_blendEndTime > m_blendStartTime) ? Mathf.Min(1.0f, (Time.time - m_blendStartTime) / (m_blendEndTime - m_blendStartTime)) : 1.0f;
 			float camX = Mathf.SmoothStep(m_blendSource.x, m_blendTarget.x, blendLerp);
 			float camY = Mathf.SmoothStep(m_blendSource.y, m_blendTarget.y, blendLerp);
 			this.transform.position = new Vector3(camX, camY, this.transform.position.z);

@@ -240,6 +240,12 @@ public class GameTests
 		Assert.Equal(100f, camera.orthographicSize, 3);
 		Match.Play("axis MouseWheel -1\nwait 0.1\naxis MouseWheel 0");
 		Assert.Equal(5f, camera.orthographicSize, 3);
+
+		// a blend of no time, asked for in the frame that runs it, lands on its target
+		((CameraControl)camera.GetComponent(typeof(CameraControl))).BlendTo(new Vector3(1f, 2f, -10f), 0f, 0f);
+		Engine.RunFrame(0f);
+		Assert.Equal(2f, camera.transform.position.y, 3);
+		Assert.Equal(5f, camera.orthographicSize, 3);
 	}
 
 	[Fact]
