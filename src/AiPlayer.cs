@@ -175,7 +175,7 @@ public class AiPlayer : Player
 
 						if (nextBestIndex >= 0)
 						{
-							// Change our target to the next best and record this as the most recent inpsected
+							// Change our target to the next best and record this as the most recent inspected
 							targetIndex = nextBestIndex;
 							lastScore = nextBestScore;
 						}

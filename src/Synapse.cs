@@ -329,8 +329,6 @@ public partial class Synapse : MonoBehaviour {
 			StartAxonTo(synapse);
 		}
 		foreach (Neuron neuron in m_worldManager.Neurons) {
-			// This compares a Neuron with this synapse, so Neuron must be a Synapse type for the
-			// collection checks and StartAxonTo call to accept it.
 			if (neuron == this) {
 				continue;
 			}
@@ -354,7 +352,7 @@ public partial class Synapse : MonoBehaviour {
 			// Random.Range with ints excludes the upper bound, so the start is one of the first
 			// numIntervals - 1 slots; with 18 degrees that is 20 slots and a start of 0..342
 			// degrees, and the loop then walks all 20 angles once, wrapping past 360.
-			float curAngle = (float)Random.Range(0, numIntervals - 1) * m_angleInterval;
+			float curAngle = Random.Range(0, numIntervals - 1) * m_angleInterval;
 			for (int j = 0; j < numIntervals; j++, curAngle += m_angleInterval) {
 				Quaternion randomRotation = Quaternion.AngleAxis(curAngle, Vector3.forward);
 				Vector3 dir = randomRotation * new Vector3(0f, m_growthDistance, 0f);
